@@ -539,12 +539,14 @@ namespace ComAppServerBridge
 
         /// <summary>
         /// The values are stored so InicializaServer can recreate the channel after a failure. Each
-        /// call replaces the current channel.
+        /// call aborts the current channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
             {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ComAppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using ComAppServerBridge;
@@ -41,6 +42,11 @@ namespace ComAppServerBridge.Tests
         private void LogIn ()
             {
             Assert.Equal(0, Login("secreto", out object dataOut, out string error));
+            }
+
+        private ICommunicationObject Channel ()
+            {
+            return (ICommunicationObject)typeof(AppServerComAdapter).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(adapter);
             }
 
         /// <summary>
@@ -210,8 +216,11 @@ namespace ComAppServerBridge.Tests
             {
             LogIn();
             object ownerData = null, parameters = DBNull.Value;
+            ICommunicationObject dropped = Channel();
             RestartHost();
             Assert.Equal("NOMINA|SELECT|", adapter.AS_GetRecords("NOMINA", -1, out int recsOut, 0, "SELECT", ref parameters, ref ownerData));
+            // The reconnect releases the channel that it replaces.
+            Assert.Equal(CommunicationState.Closed, dropped.State);
             RestartHost();
             Assert.Equal(DBNull.Value, adapter.AS_ApplyUpdates("NOMINA", "delta", 0, out int errorCount, ref ownerData));
             RestartHost();
