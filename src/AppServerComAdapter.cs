@@ -28,8 +28,8 @@ namespace ComAppServerBridge
         /// <summary>
         /// Endpoint arguments from Set_Appserver, reused when the channel is rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         #region *** Middleware methods ***
         /// <summary>
@@ -40,7 +40,7 @@ namespace ComAppServerBridge
         /// </summary>
         private void InicializaServer()
             {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             //conectando un clsXX desde el server
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 {
@@ -543,8 +543,8 @@ namespace ComAppServerBridge
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
             {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ComAppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
