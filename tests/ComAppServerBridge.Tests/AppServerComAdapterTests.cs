@@ -34,14 +34,14 @@ namespace ComAppServerBridge.Tests
             host.Abort();
             }
 
-        private int Login (string password, out object dataOut, out string error)
+        private int TryLogin (string password, out object dataOut, out string error)
             {
             return adapter.ProgramLogin(new object[] { "ana", password }, out dataOut, out error);
             }
 
         private void LogIn ()
             {
-            Assert.Equal(0, Login("secreto", out object dataOut, out string error));
+            Assert.Equal(0, TryLogin("secreto", out object dataOut, out string error));
             }
 
         private ICommunicationObject Channel ()
@@ -58,14 +58,14 @@ namespace ComAppServerBridge.Tests
             host = AppServer.Program.Start(port, "ana", password, "NOMINA", "EMPLEADOS");
             }
 
-        // *** One test a job ***
+        // *** Each call against the stand-in ***
 
         [Fact]
         public void ProgramLogin_AcceptsRightPasswordAndRefusesWrongOne ()
             {
-            Assert.Equal(1, Login("mala", out object dataOut, out string error));
+            Assert.Equal(1, TryLogin("mala", out object dataOut, out string error));
             Assert.Equal("Usuario o clave incorrectos", error);
-            Assert.Equal(0, Login("secreto", out dataOut, out error));
+            Assert.Equal(0, TryLogin("secreto", out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
             Assert.Equal("", error);
             }
@@ -233,7 +233,7 @@ namespace ComAppServerBridge.Tests
             {
             LogIn();
             RestartHost();
-            Assert.Equal(0, Login("secreto", out object dataOut, out string error));
+            Assert.Equal(0, TryLogin("secreto", out object dataOut, out string error));
             Assert.NotEqual("", error);
             adapter.Set_Appserver("127.0.0.1", port.ToString());
             LogIn();
