@@ -453,8 +453,7 @@ namespace ComAppServerBridge
             try
                 {
                 object[] dataIn = (object[])pDataIN;
-                int value = com.GenerarRMT(dataIn);
-                return value;
+                return com.GenerarRMT(dataIn);
                 }
             catch (FaultException ef)
                 {
